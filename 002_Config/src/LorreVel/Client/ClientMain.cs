@@ -42,6 +42,7 @@ namespace LorreVel.Client
 			EventHandlers["TelleRen-RadioAnimation:StartScript"] += new Action<string>(StartScript);
 			EventHandlers["TelleRen-RadioAnimation:DesyncReturn"] += new Action<string>(DesyncReturn);
 			EventHandlers["TelleRen-RadioAnimation:Desync"] += new Action(Desync);
+			EventHandlers["TelleRen-RadioAnimation:ToggleTalking"] += new Action<bool, bool>(ToggleTalking);
 			// Runs once: after a short delay it tells the server the player spawned and then
 			// removes itself from Tick.
 			Tick += OnPlayerSpawned;
@@ -340,8 +341,7 @@ namespace LorreVel.Client
 				int vStatus = 0;
 				if (Game.PlayerPed.CurrentVehicle != null || inVehicle)
 				{
-					// CurrentVehicle is read here even when only inVehicle is true.
-					if (Game.PlayerPed.CurrentVehicle.Driver == Game.PlayerPed || (API.GetPedInVehicleSeat(Game.PlayerPed.CurrentVehicle.Handle, -1) == Game.PlayerPed.Handle))
+					if (Game.PlayerPed.CurrentVehicle != null && (Game.PlayerPed.CurrentVehicle.Driver == Game.PlayerPed || (API.GetPedInVehicleSeat(Game.PlayerPed.CurrentVehicle.Handle, -1) == Game.PlayerPed.Handle)))
 					{
 						vStatus = 1;
 					}
