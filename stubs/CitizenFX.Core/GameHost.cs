@@ -36,7 +36,6 @@ namespace CitizenFX.Core
 		internal string HelpText = "";
 		internal bool LoadingServer;
 		internal int NextHandle = 100;
-		int frame;
 		readonly List<BaseScript> servers = new List<BaseScript>(), clients = new List<BaseScript>();
 		readonly List<Tick> ticks = new List<Tick>();
 		readonly List<(int Due, TaskCompletionSource<bool> Done)> delays = new List<(int, TaskCompletionSource<bool>)>();
@@ -162,11 +161,11 @@ namespace CitizenFX.Core
 		{
 			if (!Requested.ContainsKey(name))
 			{
-				Requested[name] = frame;
+				Requested[name] = Time;
 			}
 		}
 
-		internal bool IsLoaded(string name) => Requested.TryGetValue(name, out int at) && at < frame;
+		internal bool IsLoaded(string name) => Requested.TryGetValue(name, out int at) && at < Time;
 
 		/// <summary>A network event: it arrives after the sender's code has run.</summary>
 		internal void Send(bool server, string name, Player source, object[] args) => Post(_ => Dispatch(server, name, source, args), null);
@@ -218,7 +217,6 @@ namespace CitizenFX.Core
 		/// <summary>Runs each Tick handler whose last run has finished, then resumes the scripts whose Delay is due.</summary>
 		void Frame()
 		{
-			frame++;
 			Time += FrameMs;
 			HeldControls.Clear();
 			foreach (var tick in ticks.ToList())
