@@ -1,4 +1,5 @@
 extern alias server;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CitizenFX.Core;
@@ -145,6 +146,9 @@ public class JobTests
 	[Fact]
 	public void PushToTalkPlaysTheStyleOnFootAndTheHandsetInACar()
 	{
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		const string offsets = "attached to ped 1 at 0.14, 0.03, -0.01 turned 116, -239, 31";
 		var host = Boot();
 		Assert.Empty(Talk(host));
 		Type(host, "handheldradio");
@@ -153,6 +157,7 @@ public class JobTests
 		Assert.Equal("telleren_radio/radio_anim", host.PlayerPed.Animation);
 		Assert.Contains(249, host.HeldControls);
 		Assert.Equal(1, host.Objects.Single().Value.AttachedTo);
+		Assert.Contains(host.Log, line => line.EndsWith(offsets));
 		host.Release("LMENU");
 		host.Wait(10);
 		Assert.Null(host.PlayerPed.Animation);
@@ -164,9 +169,11 @@ public class JobTests
 		host.Wait(200);
 		Assert.Equal("ultra@walkie_talkie/walkie_talkie", host.PlayerPed.Animation);
 		Assert.Contains(host.Log, line => line.EndsWith("created: telleren_police_radio_handset"));
+		Assert.Equal(2, host.Log.Count(line => line.EndsWith(offsets)));
 		host.Release("LMENU");
 		Assert.Null(host.PlayerPed.Animation);
 		Assert.Empty(host.Objects);
+		CultureInfo.CurrentCulture = culture;
 	}
 
 	[Fact]
@@ -177,7 +184,9 @@ public class JobTests
 		host.Press("LMENU");
 		host.Wait(20);
 		host.Release("LMENU");
+		host.Press("LMENU");
 		host.Wait(200);
+		host.Release("LMENU");
 		Assert.Equal(1, host.Objects.Single().Value.AttachedTo);
 		host.Wait(1000);
 		Assert.Empty(host.Objects);

@@ -2,6 +2,7 @@
 // working on GameHost's world, resource folder and key-value store.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -132,7 +133,7 @@ namespace CitizenFX.Core.Native
 			if (Host.Objects.TryGetValue(entity1, out var o))
 			{
 				Host.Objects[entity1] = (o.Model, o.Position, entity2);
-				Host.Show("object " + entity1 + " attached to ped " + entity2);
+				Host.Show(string.Format(CultureInfo.InvariantCulture, "object {0} attached to ped {1} at {2}, {3}, {4} turned {5}, {6}, {7}", entity1, entity2, xPos, yPos, zPos, xRot, yRot, zRot));
 			}
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using CitizenFX.Core;
 using CitizenFX.Core.Native;
 using Config.Reader;
@@ -361,6 +362,7 @@ namespace LorreVel.Client
 					vDict = config.GetStringValue("settings", "lhandheldDict", "ultra@walkie_talkie");
 					vAnim = config.GetStringValue("settings", "lhandheldAnim", "walkie_talkie");
 					await utils.LoadAnim(vDict);
+					if (!isTalking) return;
 					// Flag 49 plays the animation on the upper body in a loop, so the player can
 					// keep moving.
 					API.TaskPlayAnim(Game.PlayerPed.Handle, vDict, vAnim, 8.0f, 0.0f, -1, 49, 1.0f, false, false, false);
@@ -374,8 +376,8 @@ namespace LorreVel.Client
 					string[] osi = os.Split(',');
 					try
 					{
-						PropOffsetCoords = new Vector3(float.Parse(osi[0]), float.Parse(osi[1]), float.Parse(osi[2]));
-						PropOffsetRotation = new Vector3(float.Parse(osi[3]), float.Parse(osi[4]), float.Parse(osi[5]));
+						PropOffsetCoords = new Vector3(float.Parse(osi[0], CultureInfo.InvariantCulture), float.Parse(osi[1], CultureInfo.InvariantCulture), float.Parse(osi[2], CultureInfo.InvariantCulture));
+						PropOffsetRotation = new Vector3(float.Parse(osi[3], CultureInfo.InvariantCulture), float.Parse(osi[4], CultureInfo.InvariantCulture), float.Parse(osi[5], CultureInfo.InvariantCulture));
 					}
 					catch (Exception e) { Debug.WriteLine(e.Message + e.StackTrace); }
 
@@ -388,6 +390,7 @@ namespace LorreVel.Client
 				else
 				{
 					await utils.LoadAnim(Dict);
+					if (!isTalking) return;
 					API.TaskPlayAnim(Game.PlayerPed.Handle, Dict, Anim, 8.0f, 0.0f, -1, 49, 1.0f, false, false, false);
 
 					// Only the handheld styles set a model; the shoulder and chest styles play the
@@ -396,6 +399,7 @@ namespace LorreVel.Client
 					{
 						await utils.LoadModel(RadioModel);
 						await Delay(100);
+						if (!isTalking) return;
 						RadioProp = API.CreateObject(API.GetHashKey(RadioModel), 0, 0, 0, true, true, false);
 						int bone = API.GetPedBoneIndex(Game.PlayerPed.Handle, 18905);
 
@@ -511,8 +515,8 @@ namespace LorreVel.Client
 			string[] oi = o.Split(',');
 			try
 			{
-				PropOffsetCoords = new Vector3(float.Parse(oi[0]), float.Parse(oi[1]), float.Parse(oi[2]));
-				PropOffsetRotation = new Vector3(float.Parse(oi[3]), float.Parse(oi[4]), float.Parse(oi[5]));
+				PropOffsetCoords = new Vector3(float.Parse(oi[0], CultureInfo.InvariantCulture), float.Parse(oi[1], CultureInfo.InvariantCulture), float.Parse(oi[2], CultureInfo.InvariantCulture));
+				PropOffsetRotation = new Vector3(float.Parse(oi[3], CultureInfo.InvariantCulture), float.Parse(oi[4], CultureInfo.InvariantCulture), float.Parse(oi[5], CultureInfo.InvariantCulture));
 			}
 			catch (Exception e) { Debug.WriteLine(e.Message + e.StackTrace); }
 
@@ -538,8 +542,8 @@ namespace LorreVel.Client
 			string[] oi = o.Split(',');
 			try
 			{
-				PropOffsetCoords = new Vector3(float.Parse(oi[0]), float.Parse(oi[1]), float.Parse(oi[2]));
-				PropOffsetRotation = new Vector3(float.Parse(oi[3]), float.Parse(oi[4]), float.Parse(oi[5]));
+				PropOffsetCoords = new Vector3(float.Parse(oi[0], CultureInfo.InvariantCulture), float.Parse(oi[1], CultureInfo.InvariantCulture), float.Parse(oi[2], CultureInfo.InvariantCulture));
+				PropOffsetRotation = new Vector3(float.Parse(oi[3], CultureInfo.InvariantCulture), float.Parse(oi[4], CultureInfo.InvariantCulture), float.Parse(oi[5], CultureInfo.InvariantCulture));
 			}
 			catch (Exception e) { Debug.WriteLine(e.Message + e.StackTrace); }
 			if (toggle) ToggleRadioOnAndOff();
