@@ -372,12 +372,12 @@ namespace LorreVel.Client
 					// Six comma-separated numbers: X, Y, Z offset, then X, Y, Z rotation, e.g.
 					// "0.14,0.03,-0.01,116,-239,31". If parsing fails, the previous offsets stay
 					// in use.
-					string os = config.GetStringValue("settings", "incarOffset", "0.14,0.03,-0.01,116,-239,31");
-					string[] osi = os.Split(',');
+					string offsetText = config.GetStringValue("settings", "incarOffset", "0.14,0.03,-0.01,116,-239,31");
+					string[] offsets = offsetText.Split(',');
 					try
 					{
-						PropOffsetCoords = new Vector3(float.Parse(osi[0], CultureInfo.InvariantCulture), float.Parse(osi[1], CultureInfo.InvariantCulture), float.Parse(osi[2], CultureInfo.InvariantCulture));
-						PropOffsetRotation = new Vector3(float.Parse(osi[3], CultureInfo.InvariantCulture), float.Parse(osi[4], CultureInfo.InvariantCulture), float.Parse(osi[5], CultureInfo.InvariantCulture));
+						PropOffsetCoords = new Vector3(float.Parse(offsets[0], CultureInfo.InvariantCulture), float.Parse(offsets[1], CultureInfo.InvariantCulture), float.Parse(offsets[2], CultureInfo.InvariantCulture));
+						PropOffsetRotation = new Vector3(float.Parse(offsets[3], CultureInfo.InvariantCulture), float.Parse(offsets[4], CultureInfo.InvariantCulture), float.Parse(offsets[5], CultureInfo.InvariantCulture));
 					}
 					catch (Exception e) { Debug.WriteLine(e.Message + e.StackTrace); }
 
@@ -439,21 +439,21 @@ namespace LorreVel.Client
         {
 			if (!isTalking)
             {
-				int x = API.GetClosestObjectOfType(Game.PlayerPed.Position.X, Game.PlayerPed.Position.Y, Game.PlayerPed.Position.Z, 0.5f, (uint)API.GetHashKey(config.GetStringValue("settings", "handheldModel", "prop_cs_hand_radio")), false, false, false);
+				int handle = API.GetClosestObjectOfType(Game.PlayerPed.Position.X, Game.PlayerPed.Position.Y, Game.PlayerPed.Position.Z, 0.5f, (uint)API.GetHashKey(config.GetStringValue("settings", "handheldModel", "prop_cs_hand_radio")), false, false, false);
 				
-				if (x > 0)
+				if (handle > 0)
 				{
-					Prop p = new Prop(x);
+					Prop p = new Prop(handle);
 					if (p != null && Game.PlayerPed.IsAttachedTo(p))
 					{
 						p.Delete();
 						AnimStop();
 					}
 				}
-				x = API.GetClosestObjectOfType(Game.PlayerPed.Position.X, Game.PlayerPed.Position.Y, Game.PlayerPed.Position.Z, 0.5f, (uint)API.GetHashKey(config.GetStringValue("settings", "incarModel", "telleren_police_radio_handset")), false, false, false);
-				if (x > 0)
+				handle = API.GetClosestObjectOfType(Game.PlayerPed.Position.X, Game.PlayerPed.Position.Y, Game.PlayerPed.Position.Z, 0.5f, (uint)API.GetHashKey(config.GetStringValue("settings", "incarModel", "telleren_police_radio_handset")), false, false, false);
+				if (handle > 0)
 				{
-					Prop p = new Prop(x);
+					Prop p = new Prop(handle);
 					if (p != null && Game.PlayerPed.IsAttachedTo(p))
 					{
 						p.Delete();
@@ -511,12 +511,12 @@ namespace LorreVel.Client
 
 			// Same six-number offset format as the in-vehicle offset; a bad string keeps the
 			// previous offsets.
-			string o = config.GetStringValue("settings", "handheldOffset", "0.14,0.03,-0.01,116,-239,31");
-			string[] oi = o.Split(',');
+			string offsetText = config.GetStringValue("settings", "handheldOffset", "0.14,0.03,-0.01,116,-239,31");
+			string[] offsets = offsetText.Split(',');
 			try
 			{
-				PropOffsetCoords = new Vector3(float.Parse(oi[0], CultureInfo.InvariantCulture), float.Parse(oi[1], CultureInfo.InvariantCulture), float.Parse(oi[2], CultureInfo.InvariantCulture));
-				PropOffsetRotation = new Vector3(float.Parse(oi[3], CultureInfo.InvariantCulture), float.Parse(oi[4], CultureInfo.InvariantCulture), float.Parse(oi[5], CultureInfo.InvariantCulture));
+				PropOffsetCoords = new Vector3(float.Parse(offsets[0], CultureInfo.InvariantCulture), float.Parse(offsets[1], CultureInfo.InvariantCulture), float.Parse(offsets[2], CultureInfo.InvariantCulture));
+				PropOffsetRotation = new Vector3(float.Parse(offsets[3], CultureInfo.InvariantCulture), float.Parse(offsets[4], CultureInfo.InvariantCulture), float.Parse(offsets[5], CultureInfo.InvariantCulture));
 			}
 			catch (Exception e) { Debug.WriteLine(e.Message + e.StackTrace); }
 
@@ -538,12 +538,12 @@ namespace LorreVel.Client
 			Dict = config.GetStringValue("settings", "lhandheldDict", "ultra@walkie_talkie");
 			Anim = config.GetStringValue("settings", "lhandheldAnim", "walkie_talkie");
 			RadioModel = config.GetStringValue("settings", "lhandheldModel", "prop_cs_hand_radio");
-			string o = config.GetStringValue("settings", "lhandheldOffset", "0.14,0.03,-0.01,116,-239,31");
-			string[] oi = o.Split(',');
+			string offsetText = config.GetStringValue("settings", "lhandheldOffset", "0.14,0.03,-0.01,116,-239,31");
+			string[] offsets = offsetText.Split(',');
 			try
 			{
-				PropOffsetCoords = new Vector3(float.Parse(oi[0], CultureInfo.InvariantCulture), float.Parse(oi[1], CultureInfo.InvariantCulture), float.Parse(oi[2], CultureInfo.InvariantCulture));
-				PropOffsetRotation = new Vector3(float.Parse(oi[3], CultureInfo.InvariantCulture), float.Parse(oi[4], CultureInfo.InvariantCulture), float.Parse(oi[5], CultureInfo.InvariantCulture));
+				PropOffsetCoords = new Vector3(float.Parse(offsets[0], CultureInfo.InvariantCulture), float.Parse(offsets[1], CultureInfo.InvariantCulture), float.Parse(offsets[2], CultureInfo.InvariantCulture));
+				PropOffsetRotation = new Vector3(float.Parse(offsets[3], CultureInfo.InvariantCulture), float.Parse(offsets[4], CultureInfo.InvariantCulture), float.Parse(offsets[5], CultureInfo.InvariantCulture));
 			}
 			catch (Exception e) { Debug.WriteLine(e.Message + e.StackTrace); }
 			if (toggle) ToggleRadioOnAndOff();
